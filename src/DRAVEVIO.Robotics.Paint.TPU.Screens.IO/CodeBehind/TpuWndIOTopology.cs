@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using DRAVEVIO.Robotics.Paint.Controller.IRC5.IOSystem;
 using DRAVEVIO.Robotics.Paint.TPU.Controls;
+using DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase;
 
 namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 {
@@ -233,6 +234,30 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 		GroupsOutput,
 		SafetySignals,
 		SimulatedSignals
+	}
+	
+	/// <summary>
+	/// A direction to move the selection in; the upper-case names are aliases of the others.
+	/// </summary>
+	public enum NavigationDirection : int
+	{
+		None = 0,
+		Up,
+		Down,
+		ScrollPageUp,
+		ScrollPageDown,
+		Home,
+		End,
+		ShiftLeft,
+		ShiftRight,
+		UP = Up,
+		DOWN = Down,
+		LEFT = ScrollPageUp,
+		RIGHT = ScrollPageDown,
+		START = Home,
+		END = End,
+		SHIFTLEFT = ShiftLeft,
+		SHIFTRIGHT = ShiftRight
 	}
 	#endregion
 }
