@@ -22,28 +22,22 @@ namespace Example
 				return 2;
 			}
 			Controller controller = Controller.Load(args.Length > 1 ? args[1] : "stubs/EIO.cfg");
-			Form form = new Form { Text = args[0], ClientSize = new Size(320, 192) };
-			if (args[0] == "items")
-			{
-				form.Controls.Add(CreateItems(controller));
-			}
-			else
-			{
-				TpuWindowBaseRobot window = CreateScreen(args[0], controller);
-				form.ClientSize = new Size(320, 192 + window.Menu.Height);
-				form.Controls.Add(window);
-				form.Controls.Add(window.Menu);
-				form.FormClosing += (sender, e) => e.Cancel = !window.TpuCanCloseWindow();
-			}
-			Application.Run(form);
+			Application.Run(CreateForm(args[0], controller));
 			return 0;
 		}
 
 		/// <summary>
-		/// The screen named, with the controller and a shortcut bar with the items it asks for.
+		/// A form with the screen named, given the controller and a shortcut bar with the items it asks for;
+		/// the form stays open while the screen cannot close.
 		/// </summary>
-		public static TpuWindowBaseRobot CreateScreen(string name, Controller controller)
+		public static Form CreateForm(string name, Controller controller)
 		{
+			Form form = new Form { Text = name, ClientSize = new Size(320, 192) };
+			if (name == "items")
+			{
+				form.Controls.Add(CreateItems(controller));
+				return form;
+			}
 			TpuWindowBaseRobot window;
 			string[] ids;
 			if (name == "io")
@@ -62,7 +56,11 @@ namespace Example
 			{
 				window.Menu.Add(id, id);
 			}
-			return window;
+			form.ClientSize = new Size(320, 192 + window.Menu.Height);
+			form.Controls.Add(window);
+			form.Controls.Add(window.Menu);
+			form.FormClosing += (sender, e) => e.Cancel = !window.TpuCanCloseWindow();
+			return form;
 		}
 
 		/// <summary>

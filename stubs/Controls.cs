@@ -26,6 +26,19 @@ namespace DRAVEVIO.Robotics.Paint.TPU
 			SetStyle(ControlStyles.Selectable, m_bTpuCanFocus);
 		}
 
+		/// <summary>
+		/// A handle made before the control had a parent (by CreateGraphics, say) is let go, so that the control
+		/// is made anew inside its parent: under Mono a hidden one would stay in the parking window.
+		/// </summary>
+		protected override void OnParentChanged(System.EventArgs e)
+		{
+			if (IsHandleCreated && Parent != null && !Parent.IsHandleCreated)
+			{
+				DestroyHandle();
+			}
+			base.OnParentChanged(e);
+		}
+
 		protected override void OnPaintBackground(PaintEventArgs e)
 		{
 			Color color = Transparent && Parent != null ? Parent.BackColor : BackColor;

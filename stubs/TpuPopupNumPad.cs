@@ -9,8 +9,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Controls
 	{
 		public TpuPopupBase()
 		{
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			ControlBox = false;
+			FormBorderStyle = FormBorderStyle.None;
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.CenterParent;
 		}
@@ -22,20 +21,23 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Controls
 	public class TpuPopupNumPad : TpuPopupBase
 	{
 		private static TpuPopupNumPad _instance;
+		private readonly Label _name = new Label();
 		private readonly NumericUpDown _number = new NumericUpDown();
 
 		public TpuPopupNumPad()
 		{
-			ClientSize = new Size(200, 70);
-			_number.SetBounds(10, 10, 180, 20);
+			ClientSize = new Size(200, 94);
+			BackColor = Color.WhiteSmoke;
+			_name.SetBounds(10, 8, 180, 20);
+			_number.SetBounds(10, 32, 180, 20);
 			_number.DecimalPlaces = 2;
-			Button ok = new Button { Text = "OK", Bounds = new Rectangle(10, 40, 85, 24) };
-			Button cancel = new Button { Text = "Cancel", Bounds = new Rectangle(105, 40, 85, 24) };
+			Button ok = new Button { Text = "OK", Bounds = new Rectangle(10, 62, 85, 24) };
+			Button cancel = new Button { Text = "Cancel", Bounds = new Rectangle(105, 62, 85, 24) };
 			ok.Click += delegate { Finish(DialogResult.OK); };
 			cancel.Click += delegate { Finish(DialogResult.Cancel); };
 			AcceptButton = ok;
 			CancelButton = cancel;
-			Controls.AddRange(new Control[] { _number, ok, cancel });
+			Controls.AddRange(new Control[] { _name, _number, ok, cancel });
 		}
 
 		public static TpuPopupNumPad Instance
@@ -66,7 +68,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Controls
 		/// </summary>
 		public TpuPopupNumPad Set(double value, string name)
 		{
-			Text = name;
+			Text = _name.Text = name;
 			DialogResult = DialogResult.None;
 			_number.Minimum = decimal.MinValue;
 			_number.Maximum = decimal.MaxValue;

@@ -136,6 +136,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase
 				if (!tpuPopup.Visible)
 				{
 					tpuPopup.VisibleChanged -= hidden;
+					Focus();
 					TpuPopupFinished(tpuPopup);
 				}
 			};

@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Linq;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.Controller.IRC5;
 using DRAVEVIO.Robotics.Paint.Drawing;
@@ -14,20 +15,15 @@ using DRAVEVIO.Robotics.Paint.TPU.Screens.RobotBase;
 namespace Tests
 {
 	/// <summary>
-	/// A screen of the example on a shown form, over a controller loaded from a config that the test writes.
+	/// The example's form for a screen, shown, over a controller loaded from a config that the test writes.
 	/// </summary>
 	public sealed class Screen : IDisposable
 	{
 		public Screen(string name, params string[] config)
 		{
-			string path = Path.GetTempFileName();
-			File.WriteAllLines(path, config);
-			Controller = Controller.Load(path);
-			File.Delete(path);
-			Window = Example.Program.CreateScreen(name, Controller);
-			Form = new Form();
-			Form.Controls.Add(Window);
-			Form.Controls.Add(Window.Menu);
+			Controller = Load(config);
+			Form = Example.Program.CreateForm(name, Controller);
+			Window = Form.Controls.OfType<TpuWindowBaseRobot>().FirstOrDefault();
 			Form.Show();
 		}
 
@@ -37,12 +33,60 @@ namespace Tests
 
 		public Form Form { get; private set; }
 
+		public static Controller Load(params string[] config)
+		{
+			string path = Path.GetTempFileName();
+			File.WriteAllLines(path, config);
+			try
+			{
+				return Controller.Load(path);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
 		/// <summary>
-		/// The screen's control of that type.
+		/// The control of that type on the window, or on the form where there is no window.
 		/// </summary>
 		public T Get<T>() where T : Control
 		{
-			return Window.Controls.OfType<T>().Single();
+			return ((Control)Window ?? Form).Controls.OfType<T>().Single();
+		}
+
+		/// <summary>
+		/// The window's private field of that name.
+		/// </summary>
+		public T Field<T>(string name)
+		{
+			return (T)Window.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Window);
+		}
+
+		/// <summary>
+		/// Presses the key on the window, as the message loop hands it on.
+		/// </summary>
+		public void Key(Keys key)
+		{
+			Message message = Message.Create(Window.Handle, 0x100, (IntPtr)key, IntPtr.Zero);
+			Window.PreProcessMessage(ref message);
+		}
+
+		/// <summary>
+		/// Presses the item of the shortcut bar.
+		/// </summary>
+		public void Command(string id)
+		{
+			Window.OnTpuCommand(Window.Menu.GetItem(id));
+		}
+
+		/// <summary>
+		/// Clicks (or double-clicks) the control at that point, with the mouse there.
+		/// </summary>
+		public static void Click(Control control, int x, int y, string handler = "OnClick")
+		{
+			Cursor.Position = control.PointToScreen(new Point(x, y));
+			typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
 		}
 
 		/// <summary>
@@ -67,20 +111,26 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Runs the form's messages until the condition holds; fails after five seconds.
+		/// Runs the form's messages until the condition holds, then a little longer; fails after five seconds.
 		/// </summary>
-		public static void WaitFor(Func<bool> condition)
+		public static void WaitFor(Func<bool> condition, int settle = 50)
 		{
 			Stopwatch watch = Stopwatch.StartNew();
 			while (!condition())
 			{
-				if (watch.ElapsedMilliseconds > 5000)
-				{
-					throw new TimeoutException();
-				}
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(10);
+				Xunit.Assert.True(watch.ElapsedMilliseconds < 5000, "timed out waiting");
+				Pump();
 			}
+			for (watch.Restart(); watch.ElapsedMilliseconds < settle; )
+			{
+				Pump();
+			}
+		}
+
+		private static void Pump()
+		{
+			Application.DoEvents();
+			System.Threading.Thread.Sleep(5);
 		}
 
 		public void Dispose()

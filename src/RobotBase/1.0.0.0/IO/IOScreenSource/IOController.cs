@@ -526,6 +526,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
             
             this.GetSignalsToView();
             this.AddSubscriptionToSignalsInView();
+            FireModelUpdated();
         }
 
         public int TotalSignalsCounts
