@@ -55,8 +55,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Controls
 				ID = id;
 				Appearance = Appearance.Button;
 				AutoCheck = false;
-				Width = 56;
-				Margin = new Padding(2);
+				Width = 60;
+				Margin = new Padding(1);
 				SetStyle(ControlStyles.Selectable, false);
 			}
 
