@@ -105,13 +105,15 @@ namespace DRAVEVIO.Robotics.Paint.Controller.IRC5.IOSystem
 		}
 	}
 
-	public class Bus
+	/// <summary>
+	/// What a bus and a unit share: a name, a logical and a physical state, and Changed when a state is set.
+	/// </summary>
+	public abstract class IOUnitStates<T> where T : IOUnitStates<T>
 	{
-		private readonly List<Unit> _units = new List<Unit>();
 		private RobIOUnitLogicalState _logicalState;
 		private RobIOUnitPhysicalState _physicalState;
 
-		public Bus(string name)
+		protected IOUnitStates(string name)
 		{
 			Name = name;
 		}
@@ -119,71 +121,51 @@ namespace DRAVEVIO.Robotics.Paint.Controller.IRC5.IOSystem
 		/// <summary>
 		/// Raised when a state is set.
 		/// </summary>
-		public event Handler<Bus> Changed;
+		public event Handler<T> Changed;
 
 		public string Name { get; private set; }
+
+		public RobIOUnitLogicalState LogicalState
+		{
+			get { return _logicalState; }
+			set
+			{
+				_logicalState = value;
+				Changed?.Invoke((T)this);
+			}
+		}
+
+		public RobIOUnitPhysicalState PhysicalState
+		{
+			get { return _physicalState; }
+			set
+			{
+				_physicalState = value;
+				Changed?.Invoke((T)this);
+			}
+		}
+	}
+
+	public class Bus : IOUnitStates<Bus>
+	{
+		private readonly List<Unit> _units = new List<Unit>();
+
+		public Bus(string name)
+			: base(name)
+		{
+		}
 
 		public List<Unit> Units
 		{
 			get { return _units; }
 		}
-
-		public RobIOUnitLogicalState LogicalState
-		{
-			get { return _logicalState; }
-			set
-			{
-				_logicalState = value;
-				Changed?.Invoke(this);
-			}
-		}
-
-		public RobIOUnitPhysicalState PhysicalState
-		{
-			get { return _physicalState; }
-			set
-			{
-				_physicalState = value;
-				Changed?.Invoke(this);
-			}
-		}
 	}
 
-	public class Unit
+	public class Unit : IOUnitStates<Unit>
 	{
-		private RobIOUnitLogicalState _logicalState;
-		private RobIOUnitPhysicalState _physicalState;
-
 		public Unit(string name)
+			: base(name)
 		{
-			Name = name;
-		}
-
-		/// <summary>
-		/// Raised when a state is set.
-		/// </summary>
-		public event Handler<Unit> Changed;
-
-		public string Name { get; private set; }
-
-		public RobIOUnitLogicalState LogicalState
-		{
-			get { return _logicalState; }
-			set
-			{
-				_logicalState = value;
-				Changed?.Invoke(this);
-			}
-		}
-
-		public RobIOUnitPhysicalState PhysicalState
-		{
-			get { return _physicalState; }
-			set
-			{
-				_physicalState = value;
-				Changed?.Invoke(this);
-			}
 		}
 
 		public bool SetLogicalState(RobIOUnitLogicalState state)

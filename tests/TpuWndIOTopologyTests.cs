@@ -102,8 +102,8 @@ namespace Tests
 				Open(screen);
 				screen.Form.Close();
 
-				FieldInfo busChanged = typeof(Bus).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Instance);
-				FieldInfo unitChanged = typeof(Unit).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Instance);
+				FieldInfo busChanged = typeof(IOUnitStates<Bus>).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Instance);
+				FieldInfo unitChanged = typeof(IOUnitStates<Unit>).GetField("Changed", BindingFlags.NonPublic | BindingFlags.Instance);
 				Assert.All(screen.Controller.IOSystem.Buses, bus => Assert.Null(busChanged.GetValue(bus)));
 				Assert.All(screen.Controller.IOSystem.Buses.SelectMany(bus => bus.Units), unit => Assert.Null(unitChanged.GetValue(unit)));
 			}
