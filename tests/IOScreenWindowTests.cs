@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.Controller.IRC5.IOSystem;
 using DRAVEVIO.Robotics.Paint.Drawing;
@@ -75,6 +76,7 @@ namespace Tests
 				Assert.Equal(new[] { "", "doDead", "Invalid", "DO", "", "doLamp", "0.00", "DO" }, shown.GetRange(14, 8));
 				Assert.Equal(GdiProxy.RedBrush, drawn[16].Item2);
 				Assert.Equal(GdiProxy.BlackBrush, drawn[20].Item2);
+				Assert.Equal(new[] { 10F, 10F }, new[] { screen.Get<IoScreenViewer>().Font.Size, screen.Get<IoScreenFilterViewer>().Font.Size });
 			}
 		}
 
@@ -112,6 +114,8 @@ namespace Tests
 				IoScreenViewer viewer = screen.Get<IoScreenViewer>();
 				Screen.Click(viewer, 30, viewer.CharHeight * 3 + 2);
 				Assert.Equal(14 - visible + 1, controller.SelectedLine);
+				Screen.Click(viewer, 30, viewer.CharHeight / 2);
+				Assert.Equal(14 - visible + 1, controller.SelectedLine);
 
 				controller.Navigate(NavigationDirection.Home);
 				controller.Navigate(NavigationDirection.ShiftRight);
@@ -147,6 +151,12 @@ namespace Tests
 				Assert.Equal(3, controller.TotalSignalsCounts);
 
 				screen.Command("View");
+				IoScreenFilterController filter = screen.Field<IoScreenFilterController>("_ioScreenFilterController");
+				filter.SetVisibleLines(4);
+				screen.Key(Keys.Up);
+				Screen.WaitFor(() => list.Height < 5 * list.CharHeight);
+				Screen.Click(list, 10, list.CharHeight / 2);
+				Assert.Equal(IoSelection.GroupsInput, filter.SelectedIoSelection);
 				screen.Form.Close();
 				Assert.False(list.Visible);
 				Assert.True(screen.Form.Visible);
@@ -263,6 +273,19 @@ namespace Tests
 			Assert.Equal(new[] { 2, 1 }, new[] { controller.SelectedLine, controller.TopSignal });
 			controller.Navigate(NavigationDirection.ScrollPageUp);
 			Assert.Equal(new[] { 0, 0 }, new[] { controller.SelectedLine, controller.TopSignal });
+		}
+
+		[Fact]
+		public void SignalsInBothTheOldAndTheNewViewStaySubscribed()
+		{
+			IoScreenController controller = Controller("BUS Local", "UNIT Panel Local", "SIGNAL a DO Panel", "SIGNAL b DO Panel", "SIGNAL c DO Panel");
+			Func<string, object> field = name => typeof(IoScreenController).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
+			for (int change = 0; change < 100; change++)
+			{
+				controller.SetVisibleLines(2 + change % 2);
+				Screen.WaitFor(() => !(bool)field("_unsubAllRunning") && !(bool)field("_addSubRunning"), 0);
+				Assert.Empty(controller.Signals.Except((List<IOSignal>)field("_subscribedList")));
+			}
 		}
 
 		[Fact]

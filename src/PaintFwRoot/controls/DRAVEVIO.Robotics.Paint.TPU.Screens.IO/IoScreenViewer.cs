@@ -141,6 +141,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 			}
 			set 
 			{
+				base.Font = new Font(Font.FontFamily, value, Font.Style);
 				CalculateCharSize();
 				Invalidate();
 			}
@@ -414,7 +415,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 			p = new Point(p.X, Control.MousePosition.Y);
 			p = PointToClient(p);
 			
-			if (p.X < ClientRectangle.X || p.X > ClientRectangle.Right || p.Y < ClientRectangle.Top || p.Y > ClientRectangle.Bottom)
+			if (p.X < ClientRectangle.X || p.X > ClientRectangle.Right || p.Y < ClientRectangle.Top + (2 * _charHeight) || p.Y > ClientRectangle.Bottom)
 				return -1;
 
 			int index = ((p.Y - (2 * _charHeight) - ClientRectangle.Top) / _charHeight) + _ioScreenController.TopSignal;
@@ -518,6 +519,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 			}
 			set 
 			{
+				base.Font = new Font(Font.FontFamily, value, Font.Style);
 				CalculateCharSize();
 				Invalidate();
 			}
@@ -726,7 +728,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 			if (p.X < ClientRectangle.X || p.X > ClientRectangle.Right || p.Y < ClientRectangle.Top || p.Y > ClientRectangle.Bottom)
 				return -1;
 
-			int index = (p.Y - _horizontalSpacer - ClientRectangle.Top) / _charHeight;
+			int index = (p.Y - _horizontalSpacer - ClientRectangle.Top) / _charHeight + _ioScreenFilterController.TopLine;
 			if (index < 0 || index >= _ioScreenFilterController.FilterListLength)
 				return -1;
 			

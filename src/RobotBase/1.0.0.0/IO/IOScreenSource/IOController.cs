@@ -216,6 +216,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
                         return;
                     }
 
+                    // a signal still queued for unsubscription would otherwise lose this subscription
+                    System.Threading.SpinWait.SpinUntil(() => !_unsubAllRunning);
                     SubscribeSignal(signal);
                 }                
             });
