@@ -67,6 +67,9 @@ namespace Tests
 				grid.Selection = Row(grid, 0, 0);
 				screen.Command("SetLState");
 				Screen.WaitFor(() => Row(grid, 0, 0).Value == "Deactivated");
+				Assert.Same(Row(grid, 0, 0), grid.Selection);
+				screen.Command("SetLState");
+				Screen.WaitFor(() => Row(grid, 0, 0).Value == "Activated");
 
 				grid.Selection = Row(grid, 1, 0);
 				screen.Command("SetLState");

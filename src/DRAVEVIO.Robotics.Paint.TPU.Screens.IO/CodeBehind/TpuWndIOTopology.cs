@@ -151,11 +151,15 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 						
 						tpuPropertyItemUnit.Expanded = propertyGrid.Items[i].Children[j].Expanded;					
 						tpuPropertyItemUnit.Tag = propertyGrid.Items[i].Children[j].Tag;
+						if (propertyGrid.Selection == propertyGrid.Items[i].Children[j])
+							propertyGrid.Selection = tpuPropertyItemUnit;
 						tpuPropertyItem.Children.Add(tpuPropertyItemUnit);
 					}
 				}
 				// selection.Name <=> tpuPropertyItem.Name
 				ITpuPropertyItem selection = propertyGrid.Selection;
+				if (selection == propertyGrid.Items[i])
+					propertyGrid.Selection = tpuPropertyItem;
 				propertyGrid.Items[i] = tpuPropertyItem;
 				if(selection.Name.Equals(tpuPropertyItem.Name, StringComparison.OrdinalIgnoreCase))
 				{
@@ -168,7 +172,6 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 				}
 			}
 			propertyGrid.Invalidate();
-			propertyGrid.SelectRoot();
 		}
 		#endregion
 		
