@@ -103,6 +103,7 @@ namespace Tests
 					screen.Key(Keys.Down);
 					Screen.WaitFor(() => controller.SelectedLine == line, 0);
 				}
+				Screen.WaitFor(() => controller.Signals[0].Name != "a0");
 				Assert.Equal(new[] { 1, visible }, new[] { controller.TopSignal, controller.Signals.Count });
 				Assert.Equal("a1", controller.Signals[0].Name);
 
@@ -137,6 +138,7 @@ namespace Tests
 				screen.Command("View");
 				Assert.True(list.Visible);
 				screen.Key(Keys.Down);
+				Screen.WaitFor(() => screen.Field<IoScreenFilterController>("_ioScreenFilterController").SelectedIoSelection == IoSelection.AllSignals);
 				screen.Key(Keys.Enter);
 				Screen.WaitFor(() => controller.IoSelection == IoSelection.AllSignals);
 				Assert.False(list.Visible);
@@ -181,6 +183,7 @@ namespace Tests
 				screen.Key(Keys.Down);
 				Screen.WaitFor(() => menu.GetItem("SetValue").Text == "1" && !menu.GetItem("Set0").Enabled && !menu.GetItem("SetValue").Enabled);
 				screen.Key(Keys.Down);
+				Screen.WaitFor(() => ScreenController(screen).SelectedLine == 2, 0);
 				screen.Key(Keys.Down);
 				Screen.WaitFor(() => menu.GetItem("Set0").Enabled && menu.GetItem("SetValue").Enabled);
 				IOSignal lamp = Signal(screen, "doLamp");
