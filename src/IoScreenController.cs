@@ -656,7 +656,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 
         internal void SelectCategory(IoSelection ioSelection) 
         {
-            RobIOFilterType robIoSelectionType = 0;
+            RobIOFilterType robIoSelectionType = RobIOFilterType.Undefined;
             switch (ioSelection) 
             {
                 case IoSelection.MostCommon:

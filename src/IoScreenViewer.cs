@@ -108,18 +108,9 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 
 		private void modelUpdated(object sender, EventArgs e)
 		{
-			Paint.Handler modelUpdatedHandler = null;
-			
 			if (this.InvokeRequired)
 			{
-				if (modelUpdatedHandler == null)
-				{
-					modelUpdatedHandler = delegate
-					                      {
-					                      	Invalidate();
-					                      };
-				}
-				this.BeginInvoke(modelUpdatedHandler);
+				this.BeginInvoke(new Paint.Handler(Invalidate));
 				return;
 			}
 			Invalidate();
@@ -487,19 +478,9 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 		
 		private void _ioScreenFilterController_ModelUpdated(object sender, EventArgs e)
 		{
-			Paint.Handler modelUpdatedHandler = null;
-			
 			if (this.InvokeRequired)
 			{
-				if (modelUpdatedHandler == null)
-				{
-					modelUpdatedHandler = delegate
-					                      {
-					                      	Invalidate();
-					                      };
-				}
-
-				this.BeginInvoke(modelUpdatedHandler);
+				this.BeginInvoke(new Paint.Handler(Invalidate));
 				return;
 			}
 			Invalidate();

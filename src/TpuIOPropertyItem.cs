@@ -62,8 +62,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
         }
       }
 
-      TpuPropertyValueItem newProperty = null;
-      newProperty = new TpuPropertyValueItem(value, logical, physical);
+      TpuPropertyValueItem newProperty = new TpuPropertyValueItem(value, logical, physical);
       newProperty.Tag = ioItem;
       newProperty.Expanded = true;
       return newProperty;
