@@ -9,7 +9,7 @@ using RobController = DRAVEVIO.Robotics.Paint.Controller.IRC5.Controller;
 using RobIOSignal = DRAVEVIO.Robotics.Paint.Controller.IRC5.IOSystem.IOSignal;
 using RobIOSignalType = DRAVEVIO.Robotics.Paint.Controller.IRC5.IOSystem.IOSignalType;
 using RobIOFilterType = DRAVEVIO.Robotics.Paint.Controller.IRC5.IOSystem.IOFilterType;
-using RobIOSignalAccesLevel = DRAVEVIO.Robotics.Paint.Controller.IRC5.IOSystem.Internal.RobIOSignalAccessLevel;
+using RobIOSignalAccessLevel = DRAVEVIO.Robotics.Paint.Controller.IRC5.IOSystem.Internal.RobIOSignalAccessLevel;
 using RobIOSignalValueQuality = DRAVEVIO.Robotics.Paint.Controller.IRC5.IOSystem.Internal.RobIOSignalValueQuality;
 
 namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
@@ -592,11 +592,11 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
             {
                 return true;
             }
-            if (signal.AccessLevel < RobIOSignalAccesLevel.ReadOnly) 
+            if (signal.AccessLevel < RobIOSignalAccessLevel.ReadOnly) 
             {
                 return true;    
             }
-            if (this._controllerMode == ControllerMode.Auto && (signal.AccessLevel & RobIOSignalAccesLevel.Auto) != RobIOSignalAccesLevel.Auto) 
+            if (this._controllerMode == ControllerMode.Auto && (signal.AccessLevel & RobIOSignalAccessLevel.Auto) != RobIOSignalAccessLevel.Auto) 
             {
                 return true;
             }

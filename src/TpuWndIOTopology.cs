@@ -204,13 +204,13 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 					ITpuPropertyItem item = propertyGrid.Selection;
 					if ((item != null) && (item.Tag is Unit))
 					{
-						ToogleUnitLogicalState(item.Tag as Unit);
+						ToggleUnitLogicalState(item.Tag as Unit);
 					}
 					break;
 			}
 		}
 		
-		private bool ToogleUnitLogicalState(Unit unit)
+		private bool ToggleUnitLogicalState(Unit unit)
 		{
 			if (unit.LogicalState == RobIOUnitLogicalState.Activated)
 				return unit.SetLogicalState(RobIOUnitLogicalState.Deactivated);
