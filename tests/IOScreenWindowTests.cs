@@ -135,10 +135,11 @@ namespace Tests
 			{
 				IoScreenController controller = ScreenController(screen);
 				IoScreenFilterViewer list = screen.Get<IoScreenFilterViewer>();
+				IoScreenFilterController filter = screen.Field<IoScreenFilterController>("_ioScreenFilterController");
 				screen.Command("View");
 				Assert.True(list.Visible);
 				screen.Key(Keys.Down);
-				Screen.WaitFor(() => screen.Field<IoScreenFilterController>("_ioScreenFilterController").SelectedIoSelection == IoSelection.AllSignals);
+				Screen.WaitFor(() => filter.SelectedIoSelection == IoSelection.AllSignals);
 				screen.Key(Keys.Enter);
 				Screen.WaitFor(() => controller.IoSelection == IoSelection.AllSignals);
 				Assert.False(list.Visible);
@@ -147,13 +148,12 @@ namespace Tests
 				screen.Command("View");
 				Screen.WaitFor(() => list.Height > 5 * list.CharHeight);
 				Screen.Click(list, 10, list.CharHeight * 5 / 2);
-				Assert.Equal(IoSelection.DigitalInputs, screen.Field<IoScreenFilterController>("_ioScreenFilterController").SelectedIoSelection);
+				Assert.Equal(IoSelection.DigitalInputs, filter.SelectedIoSelection);
 				Screen.Click(list, 10, list.CharHeight * 7 / 2, "OnDoubleClick");
 				Screen.WaitFor(() => controller.IoSelection == IoSelection.DigitalOutputs);
 				Assert.Equal(3, controller.TotalSignalsCounts);
 
 				screen.Command("View");
-				IoScreenFilterController filter = screen.Field<IoScreenFilterController>("_ioScreenFilterController");
 				filter.SetVisibleLines(4);
 				screen.Key(Keys.Up);
 				Screen.WaitFor(() => list.Height < 5 * list.CharHeight);
