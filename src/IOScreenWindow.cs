@@ -329,10 +329,12 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
           }
           else
           {
-            TpuShowPopup(TpuPopupNumPad.Instance.Set(
+            TpuPopupNumPad numPad = TpuPopupNumPad.Instance.Set(
               _ioScreenController.GetSelectedSignalValue(),
-              _ioScreenController.GetSelectedSignalName())
-              );
+              _ioScreenController.GetSelectedSignalName());
+            numPad.Min = _ioScreenController.GetSelectedSignalMinValue();
+            numPad.Max = _ioScreenController.GetSelectedSignalMaxValue();
+            TpuShowPopup(numPad);
           }
 
           break;

@@ -247,9 +247,10 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 
         private void FireModelUpdated() 
         {                        
-            if (this._modelUpdated != null) 
+            EventHandler modelUpdated = this._modelUpdated;
+            if (modelUpdated != null) 
             {
-                this._modelUpdated(this, new EventArgs());
+                modelUpdated(this, new EventArgs());
             }
         }
 

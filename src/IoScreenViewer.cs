@@ -140,6 +140,8 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 		
 		private void CalculateCharSize()
 		{
+			if (_fontBold != null)
+				_fontBold.Dispose();
 			_fontBold = new Font(Font.Name, Font.Size, FontStyle.Bold);
 			Graphics g = CreateGraphics();
 			_charHeight = Drawing.Drawing.MeasureStringEx(g, "|", Font).Height;
@@ -248,7 +250,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
             {
                 if (Enabled)
                 {
-                    for (int line = 0; line <= signals.Count; line++)
+                    for (int line = 0; line < signals.Count; line++)
                     {
                         if (line % 2 > 0)
                         {
