@@ -7,21 +7,22 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
 {
   public class TpuIOPropertyItem : TpuPropertyGrid
   {
-    AutoResetEvent _dataUpdated = new AutoResetEvent(false);
-    ITpuPropertyItem _tpuPropertyItem;
     public TpuIOPropertyItem()
       : base()
     {
     }
     public void Add(object ioItem)
     {
+      AutoResetEvent dataUpdated = new AutoResetEvent(false);
+      ITpuPropertyItem tpuPropertyItem = null;
       ThreadPool.QueueUserWorkItem(delegate
       {
-        _tpuPropertyItem = AddSymbol(null, ioItem);
-        _dataUpdated.Set();
+        tpuPropertyItem = AddSymbol(null, ioItem);
+        dataUpdated.Set();
       });
-      _dataUpdated.WaitOne(4000, false);
-      Items.Add(_tpuPropertyItem);
+      if (!dataUpdated.WaitOne(4000, false))
+        return;
+      Items.Add(tpuPropertyItem);
       SelectRoot();
       Invalidate();
     }

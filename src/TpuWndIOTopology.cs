@@ -94,7 +94,7 @@ namespace DRAVEVIO.Robotics.Paint.TPU.Screens.IO
         					tpuPropertyItemUnit.Expanded = true;
         					break;
 	                    case RobIOUnitPhysicalState.NotPresentChangedId:
-		                    tpuPropertyItem.Expanded = false; 
+		                    tpuPropertyItemUnit.Expanded = false; 
 		                    break;
 	                }
 					
